@@ -76,32 +76,30 @@ namespace TypeFlow.Tests
             Assert.Equal(DialogResult.Cancel, Run(t => t.ClickOn(t.Controls.OfType<TextLink>().Single())));
         }
 
+        private static Bitmap Backdrop(Form owner, List<TourStep> steps)
+        {
+            Bitmap b = new Bitmap(640, 420);
+            using (TourForm tour = new TourForm(owner, steps, null))
+            using (Graphics g = Graphics.FromImage(b)) tour.PaintBackdrop(g);
+            return b;
+        }
+
         [Fact]
         public void SpotShowsTheOwnerUndimmedAndNoTargetDimsAll()
         {
             using (Form owner = Owner())
             {
                 List<TourStep> steps = Steps(owner);
-                Color inSpot, corner, centre;
-                using (TourForm tour = new TourForm(owner, steps.Skip(2).ToList(), null))
-                using (Bitmap b = new Bitmap(640, 420))
+                using (Bitmap b = Backdrop(owner, steps.Skip(2).ToList()))
                 {
-                    using (Graphics g = Graphics.FromImage(b)) tour.PaintBackdrop(g);
-                    inSpot = b.GetPixel(90, 330);
-                    corner = b.GetPixel(5, 5);
+                    Assert.Equal(Color.Red.ToArgb(), b.GetPixel(90, 330).ToArgb());
+                    Assert.InRange(b.GetPixel(5, 5).R, 40, 120);
                 }
-                Assert.Equal(Color.Red.ToArgb(), inSpot.ToArgb());
-                Assert.InRange(corner.R, 40, 120);
-
-                using (TourForm tour = new TourForm(owner, steps, null))
-                using (Bitmap b = new Bitmap(640, 420))
+                using (Bitmap b = Backdrop(owner, steps))
                 {
-                    using (Graphics g = Graphics.FromImage(b)) tour.PaintBackdrop(g);
-                    corner = b.GetPixel(5, 5);
-                    centre = b.GetPixel(320, 210);
+                    Assert.InRange(b.GetPixel(5, 5).R, 40, 120);
+                    Assert.True(b.GetPixel(320, 210).R < 40, "the card covers the centre");
                 }
-                Assert.InRange(corner.R, 40, 120);
-                Assert.True(centre.R < 40, "the card covers the centre");
             }
         }
     }
